@@ -82,7 +82,7 @@ public class BgBlockItem : MonoBehaviour
     /// </summary>
     /// <param name="type">类型</param>
     /// <param name="preview">是否是预览</param>
-    public void Init(BgBlockType type, bool preview = false, int color = -1)
+    public void Init(BgBlockType type = BgBlockType.Null, bool preview = false, int color = -1)
     {
         InitComponent();
 
@@ -162,30 +162,30 @@ public class BgBlockItem : MonoBehaviour
             case BgBlockType.Ordinary:
                 // 用来预览拖拽颜色 
                 placeObj.SetActive(true);
-                placeObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Gemstone", colorIndex.ToString());
+                placeObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", colorIndex.ToString());
                 rewardObj.SetActive(false);
                 break;
             case BgBlockType.Coin:
                 // 货币方块
                 placeObj.SetActive(true);
-                placeObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + colorIndex.ToString());
+                placeObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + colorIndex.ToString());
                 rewardObj.SetActive(false);
                 break;
             case BgBlockType.RedPacket:
 
                 // 转珠次数奖励方块
                 placeObj.SetActive(true);
-                placeObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + colorIndex.ToString());
+                placeObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + colorIndex.ToString());
 
                 rewardObj.SetActive(true);
-                Texture2D texture = (Texture2D)SolsavikCCResources.LoadResource("Texture/Gift");
+                Texture2D texture = (Texture2D)LanroViaResources.LoadResource("Texture/Gift");
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 rewardObjImg.sprite = sprite;
                 break;
             case BgBlockType.Gemstone:
                 // 宝石方块
                 placeObj.SetActive(true);
-                placeObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Gemstone", "-1");
+                placeObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", "-1");
 
                 rewardObj.SetActive(true);
                 int level = JewelBlockMgr.Instance.jewelBlock.jbTopModel.level;
@@ -200,7 +200,7 @@ public class BgBlockItem : MonoBehaviour
                 {
                     spriteSuffixNumStr = "0" + spriteSuffixNumStr;
                 }
-                rewardObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/RewardGemstone", spriteSuffixNumStr);
+                rewardObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/RewardGemstone", spriteSuffixNumStr);
                 break;
             case BgBlockType.Tnt:
 
@@ -267,10 +267,10 @@ public class BgBlockItem : MonoBehaviour
         switch (bgBlockType)
         {
             case BgBlockType.Ordinary:
-                placeObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Gemstone", removeColorIndex.ToString());
+                placeObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", removeColorIndex.ToString());
                 break;
             case BgBlockType.Coin:
-                placeObjImg.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + removeColorIndex.ToString());
+                placeObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + removeColorIndex.ToString());
                 break;
             case BgBlockType.Tnt:
                 placeObj.SetActive(false);

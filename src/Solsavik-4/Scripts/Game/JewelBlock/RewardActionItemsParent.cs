@@ -13,7 +13,7 @@ public class RewardActionItemsParent : MonoBehaviour
     private void InitComponent()
     {
         // 奖励展示物预制体
-        rewardItemPrefab = (GameObject)SolsavikCCResources.LoadResource("Prefabs/RewardItem");
+        rewardItemPrefab = (GameObject)LanroViaResources.LoadResource("Prefabs/RewardItem");
 
     }
 
@@ -23,7 +23,7 @@ public class RewardActionItemsParent : MonoBehaviour
     /// <param name="type"></param>
     public void CreateRewardItem(RewardItemType type, Vector3 pos)
     {
-        GameObject rewardItemObj = SolsavikCCObjectPool.GetObj(rewardItemPrefab, transform);
+        GameObject rewardItemObj = LanroViaObjectPool.GetObj(rewardItemPrefab, transform);
         RewardItem rewardItem = rewardItemObj.GetComponent<RewardItem>();
         Vector3 targetPos = pos;
         switch (type)

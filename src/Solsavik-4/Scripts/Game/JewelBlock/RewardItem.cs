@@ -49,7 +49,7 @@ public class RewardItem : MonoBehaviour
                 {
                     levelStr = "0" + levelStr;
                 }
-                img.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/RewardGemstone", levelStr);
+                img.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/RewardGemstone", levelStr);
                 break;
             case RewardItemType.star:
                 break;
@@ -89,7 +89,7 @@ public class RewardItem : MonoBehaviour
                     break;
             }
 
-            SolsavikCCObjectPool.RecycleObj(gameObject);
+            LanroViaObjectPool.RecycleObj(gameObject);
         });
     }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class NumberItem : MonoBehaviour
+public class NumberImgItem : MonoBehaviour
 {
     private bool isInit;
     private Image img;
@@ -27,6 +27,6 @@ public class NumberItem : MonoBehaviour
 
     private void UpdateImg()
     {
-        img.sprite = SolsavikCCAtlas.LoadAtlasSprite("Atlas/Number", value.ToString());
+        img.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Number", value.ToString());
     }
 }
