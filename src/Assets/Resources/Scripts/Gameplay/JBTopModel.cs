@@ -243,6 +243,7 @@ public class JBTopModel : MonoBehaviour
     {
         nowGemstoneNum = 0;
         nowGemstoneNumItem.Init(nowGemstoneNum);
+        countDownNumTxt.text = (maxGemstoneNum - nowGemstoneNum).ToString();
         UpdateGemstoneImgUI();
     }
 
