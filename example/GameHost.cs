@@ -204,8 +204,8 @@ public sealed class GameHost : IDisposable
         return null;
     }
 
-    /// <summary>Runs one command, then the frames for its animations, and returns the screen.</summary>
-    public string Run(string command)
+    /// <summary>Runs one command, then the frames for its animations (settle seconds), and returns the screen.</summary>
+    public string Run(string command, float settle = SettleTime)
     {
         string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string error = null;
@@ -227,7 +227,7 @@ public sealed class GameHost : IDisposable
                 return "commands: drag S R C | tap S | click PATH | wait SECONDS";
         }
         if (error != null) return error;
-        Frames(SettleTime);
+        Frames(settle);
         return Screen();
     }
 
