@@ -231,10 +231,26 @@ public sealed class GameHost : IDisposable
         return Screen();
     }
 
+    /// <summary>
+    /// The open window on top (the last sibling), whose full-screen backdrop takes the pointer events that are
+    /// not on the window, as Unity's EventSystem raycast would. LevelTips is a banner and takes none.
+    /// </summary>
+    private Transform TopWindow()
+    {
+        Transform windows = root.transform.Find("Windows");
+        for (int i = windows.childCount - 1; i >= 0; i--)
+        {
+            Transform window = windows.GetChild(i);
+            if (window.gameObject.activeSelf && window.name != "LevelTips") return window;
+        }
+        return null;
+    }
+
     private string Drag(int slot, int row, int column)
     {
         ChooseBlockItem piece = Piece(slot);
         if (piece == null) return "no piece in slot " + slot;
+        if (TopWindow() != null) return "the " + TopWindow().name + " is in front";
         var bgRange = (RectTransform)root.transform.Find("AllBlockItems/BgRange");
         float cell = bgRange.rect.width / 8;
         Vector3 centre = bgRange.position + new Vector3((column - 3.5f) * cell, (3.5f - row) * cell, 0);
@@ -254,6 +270,7 @@ public sealed class GameHost : IDisposable
     {
         ChooseBlockItem piece = Piece(slot);
         if (piece == null) return "no piece in slot " + slot;
+        if (TopWindow() != null) return "the " + TopWindow().name + " is in front";
         var eventData = new PointerEventData { position = piece.smallBlockRange.position };
         piece.OnPointerDown(eventData);
         Frames(0.05f);
@@ -268,6 +285,8 @@ public sealed class GameHost : IDisposable
         Button button = root.transform.Find(path)?.GetComponent<Button>();
         if (button == null) return "no button at " + path;
         if (!button.gameObject.activeInHierarchy || !button.interactable) return path + " is not shown";
+        Transform top = TopWindow();
+        if (top != null && !path.StartsWith("Windows/" + top.name + "/")) return "the " + top.name + " is in front";
         button.onClick.Invoke();
         return null;
     }
