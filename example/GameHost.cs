@@ -246,11 +246,19 @@ public sealed class GameHost : IDisposable
         return null;
     }
 
-    private string Drag(int slot, int row, int column)
+    /// <summary>The piece in the slot, and why a touch does not reach it, if it does not.</summary>
+    private ChooseBlockItem Touch(int slot, out string error)
     {
         ChooseBlockItem piece = Piece(slot);
-        if (piece == null) return "no piece in slot " + slot;
-        if (TopWindow() != null) return "the " + TopWindow().name + " is in front";
+        Transform top = TopWindow();
+        error = piece == null ? "no piece in slot " + slot : top != null ? "the " + top.name + " is in front" : null;
+        return piece;
+    }
+
+    private string Drag(int slot, int row, int column)
+    {
+        ChooseBlockItem piece = Touch(slot, out string error);
+        if (error != null) return error;
         var bgRange = (RectTransform)root.transform.Find("AllBlockItems/BgRange");
         float cell = bgRange.rect.width / 8;
         Vector3 centre = bgRange.position + new Vector3((column - 3.5f) * cell, (3.5f - row) * cell, 0);
@@ -268,9 +276,8 @@ public sealed class GameHost : IDisposable
 
     private string Tap(int slot)
     {
-        ChooseBlockItem piece = Piece(slot);
-        if (piece == null) return "no piece in slot " + slot;
-        if (TopWindow() != null) return "the " + TopWindow().name + " is in front";
+        ChooseBlockItem piece = Touch(slot, out string error);
+        if (error != null) return error;
         var eventData = new PointerEventData { position = piece.smallBlockRange.position };
         piece.OnPointerDown(eventData);
         Frames(0.05f);
