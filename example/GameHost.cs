@@ -18,8 +18,12 @@ public sealed class GameHost : IDisposable
     /// <summary>How far above the pointer ChooseBlockItem holds a dragged piece.</summary>
     private const float DragLift = 200;
 
+    private const string Usage = "commands: drag S R C | tap S | click PATH | wait SECONDS";
+
     public readonly GameObject root;
     private readonly GameObject assets;
+    /// <summary>The windows that were open at the last frame, to print those that open.</summary>
+    private readonly HashSet<Transform> openWindows = new HashSet<Transform>();
 
     public GameHost()
     {
@@ -190,7 +194,23 @@ public sealed class GameHost : IDisposable
 
     public void Frames(float seconds)
     {
-        for (float t = 0; t < seconds; t += FrameTime) Time.Step(FrameTime);
+        for (float t = 0; t < seconds; t += FrameTime)
+        {
+            Time.Step(FrameTime);
+            PrintOpenedWindows();
+        }
+    }
+
+    /// <summary>Prints a line for each window that has opened since the last frame, as sounds print.</summary>
+    private void PrintOpenedWindows()
+    {
+        Transform windows = root.transform.Find("Windows");
+        for (int i = 0; i < windows.childCount; i++)
+        {
+            Transform window = windows.GetChild(i);
+            if (!window.gameObject.activeSelf) openWindows.Remove(window);
+            else if (openWindows.Add(window)) Console.WriteLine("▭ " + WindowText(window));
+        }
     }
 
     /// <summary>The piece shown in slot 0-2, or null.</summary>
@@ -209,22 +229,29 @@ public sealed class GameHost : IDisposable
     {
         string[] words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string error = null;
-        switch (words.Length > 0 ? words[0] : "")
+        try
         {
-            case "drag" when words.Length == 4:
-                error = Drag(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]));
-                break;
-            case "tap" when words.Length == 2:
-                error = Tap(int.Parse(words[1]));
-                break;
-            case "click" when words.Length == 2:
-                error = Click(words[1]);
-                break;
-            case "wait" when words.Length == 2:
-                Frames(float.Parse(words[1], CultureInfo.InvariantCulture));
-                return Screen();
-            default:
-                return "commands: drag S R C | tap S | click PATH | wait SECONDS";
+            switch (words.Length > 0 ? words[0] : "")
+            {
+                case "drag" when words.Length == 4:
+                    error = Drag(int.Parse(words[1]), int.Parse(words[2]), int.Parse(words[3]));
+                    break;
+                case "tap" when words.Length == 2:
+                    error = Tap(int.Parse(words[1]));
+                    break;
+                case "click" when words.Length == 2:
+                    error = Click(words[1]);
+                    break;
+                case "wait" when words.Length == 2:
+                    Frames(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    return Screen();
+                default:
+                    return Usage;
+            }
+        }
+        catch (Exception e) when (e is FormatException || e is OverflowException)
+        {
+            return Usage;
         }
         if (error != null) return error;
         Frames(settle);
@@ -310,6 +337,13 @@ public sealed class GameHost : IDisposable
 
     private string Number(string path) => SpriteName(Get<Image>(path + "/Img"));
 
+    /// <summary>A window's name, and the level it names if it is the level banner.</summary>
+    private static string WindowText(Transform window)
+    {
+        Text text = window.Find("LevelTxt")?.GetComponent<Text>();
+        return window.name + (text == null ? "" : " " + text.text);
+    }
+
     /// <summary>What the screen shows, read off the UI objects.</summary>
     public string Screen()
     {
@@ -359,9 +393,7 @@ public sealed class GameHost : IDisposable
         for (int i = 0; i < windows.childCount; i++)
         {
             Transform window = windows.GetChild(i);
-            if (!window.gameObject.activeSelf) continue;
-            Text text = window.Find("LevelTxt")?.GetComponent<Text>();
-            open.Add(window.name + (text == null ? "" : " " + text.text));
+            if (window.gameObject.activeSelf) open.Add(WindowText(window));
         }
         screen.Append("windows: " + (open.Count == 0 ? "-" : string.Join(", ", open)));
         return screen.ToString();
