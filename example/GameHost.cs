@@ -204,13 +204,24 @@ public sealed class GameHost : IDisposable
     /// <summary>Prints a line for each window that has opened since the last frame, as sounds print.</summary>
     private void PrintOpenedWindows()
     {
+        List<Transform> open = OpenWindows();
+        openWindows.IntersectWith(open);
+        foreach (Transform window in open)
+        {
+            if (openWindows.Add(window)) Console.WriteLine("▭ " + WindowText(window));
+        }
+    }
+
+    /// <summary>The open windows, bottom to top (in sibling order).</summary>
+    private List<Transform> OpenWindows()
+    {
+        var open = new List<Transform>();
         Transform windows = root.transform.Find("Windows");
         for (int i = 0; i < windows.childCount; i++)
         {
-            Transform window = windows.GetChild(i);
-            if (!window.gameObject.activeSelf) openWindows.Remove(window);
-            else if (openWindows.Add(window)) Console.WriteLine("▭ " + WindowText(window));
+            if (windows.GetChild(i).gameObject.activeSelf) open.Add(windows.GetChild(i));
         }
+        return open;
     }
 
     /// <summary>The piece shown in slot 0-2, or null.</summary>
@@ -262,16 +273,7 @@ public sealed class GameHost : IDisposable
     /// The open window on top (the last sibling), whose full-screen backdrop takes the pointer events that are
     /// not on the window, as Unity's EventSystem raycast would. LevelTips is a banner and takes none.
     /// </summary>
-    private Transform TopWindow()
-    {
-        Transform windows = root.transform.Find("Windows");
-        for (int i = windows.childCount - 1; i >= 0; i--)
-        {
-            Transform window = windows.GetChild(i);
-            if (window.gameObject.activeSelf && window.name != "LevelTips") return window;
-        }
-        return null;
-    }
+    private Transform TopWindow() => OpenWindows().FindLast(window => window.name != "LevelTips");
 
     /// <summary>The piece in the slot, and why a touch does not reach it, if it does not.</summary>
     private ChooseBlockItem Touch(int slot, out string error)
@@ -388,13 +390,7 @@ public sealed class GameHost : IDisposable
             foreach (string[] row in rows) screen.AppendLine("   " + string.Join("", Array.ConvertAll(row, c => c.PadLeft(3))));
         }
 
-        var open = new List<string>();
-        Transform windows = root.transform.Find("Windows");
-        for (int i = 0; i < windows.childCount; i++)
-        {
-            Transform window = windows.GetChild(i);
-            if (window.gameObject.activeSelf) open.Add(WindowText(window));
-        }
+        List<string> open = OpenWindows().ConvertAll(WindowText);
         screen.Append("windows: " + (open.Count == 0 ? "-" : string.Join(", ", open)));
         return screen.ToString();
     }
