@@ -1,5 +1,6 @@
 // One test a job, played through the example's scene and commands.
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class JobTests : Play
@@ -66,7 +67,8 @@ public class JobTests : Play
         Deal(1, ChooseBlockType.NumOfOne);
         Fill(Row(7, 0, 6));
         Fill(Column(7, 0, 6));
-        host.Run("drag 0 7 7");
+        host.Run("drag 0 7 7", 0.1f);
+        host.Run("drag 2 -3 0");
         Assert.Equal(63, Count(BgBlockType.Null));
         Assert.Equal(1, Game.removeComboNum);
 
@@ -83,21 +85,27 @@ public class JobTests : Play
     [Fact]
     public void TheTenthGemShowsTheWinWindowThenTheNextLevelIsSavedAndSetUp()
     {
-        Start();
+        Start(savedLevel: "67");
         Deal(0, ChooseBlockType.NumOfOne);
         Game.jbTopModel.nowGemstoneNum = 9;
         Fill(Row(7, 1, 6));
         Cell(7, 0).Init(BgBlockType.Gemstone, false, 3);
+        Assert.Equal("01", SpriteName(Cell(7, 0).transform.Find("RewardObj")));
         string screen = host.Run("drag 0 7 7", 1.5f);
         Assert.Contains("gems 10/10", screen);
         Assert.Contains("WinWindow", screen);
+        Assert.Equal("01", SpriteName(Game.transform.Find("RewardActionItemsParent").GetChild(0)));
 
         screen = host.Run("wait 2");
-        Assert.Contains("关卡：02  步数：0  gems 0/10 (10 to go)", screen);
-        Assert.Equal("2", PlayerPrefs.GetString("Level", null));
+        Assert.Contains("关卡：68  步数：0  gems 0/10 (10 to go)", screen);
+        Assert.Equal("68", PlayerPrefs.GetString("Level", null));
+        Assert.Equal("02", SpriteName(Game.transform.Find("TopModel/GemstoneModel/Gemstone")));
         Assert.Equal(63, Count(BgBlockType.Null));
         Assert.Equal(1, Count(BgBlockType.Tnt));
         for (int slot = 0; slot < 3; slot++) Assert.NotNull(host.Piece(slot));
+        SmallBlockItem gem = null;
+        for (int slot = 0; slot < 3; slot++) foreach (var row in host.Piece(slot).smallBlockItemList) gem = row.Find(s => s.smallBlockType == SmallBlockType.Gemstone) ?? gem;
+        Assert.Equal("02", SpriteName(gem.transform.Find("RewardObj")));
     }
 
     [Fact]
@@ -123,7 +131,8 @@ public class JobTests : Play
         Deal(0, ChooseBlockType.NumOfOne);
         Deal(1, ChooseBlockType.NumOfOne);
         int row = (int)Game.tntBlockItemPosIndex.x;
-        Assert.Contains("T09", host.Run("drag 0 0 0"));
+        Game.tntBlockItem.SetTntMaxCountDown(12);
+        Assert.Contains("T11", host.Run("drag 0 0 0"));
         Fill(Row(row, 0, 6));
         string screen = host.Run($"drag 1 {row} 7");
         Assert.DoesNotContain("T0", screen);
@@ -156,9 +165,10 @@ public class JobTests : Play
 
         Start();
         Game.jbBottomModel.rotateProgressValue = 9;
+        host.root.transform.Find("BottomModel/RotateModel/RotateProgress").GetComponent<Image>().fillAmount = 0.9f;
         Deal(0, ChooseBlockType.NumOfOne);
         ChooseBlockItem piece = Deal(1, ChooseBlockType.NumOfTwo);
-        Assert.Contains("rotate bar 1.00  [RotateBtn]  rotations 1", host.Run("drag 0 0 0"));
+        Assert.Contains("rotate bar 0.00  [RotateBtn]  rotations 1", host.Run("drag 0 0 0"));
         Assert.Contains("piece 1: rotatable", host.Run("click BottomModel/RotateModel/RotateBtn"));
         Assert.Equal(0, Game.jbBottomModel.canRotateNum);
         bool flat = piece.smallBlockItemList.Count == 1;
@@ -166,6 +176,8 @@ public class JobTests : Play
         Assert.Equal(flat ? 2 : 1, piece.smallBlockItemList.Count);
         Assert.Contains(flat ? "piece 1: rotatable\n     2\n     2\n" : "piece 1: rotatable\n     2  2\n", screen);
     }
+
+    private static string SpriteName(Transform image) => image.GetComponent<Image>().sprite?.name;
 
     /// <summary>Fills the board as a chequerboard, and places a one-cell piece in a gap with two 3x3 left.</summary>
     private string PlayToGameOver()

@@ -40,4 +40,18 @@ public class RuleTests : Play
         Assert.True(Game.JudgeGameOver());
         Assert.False(piece.canClick);
     }
+
+    [Fact]
+    public void GameOverTriesAPieceWithItsBlankCornerOverAFilledCell()
+    {
+        Start();
+        Deal(0, ChooseBlockType.NumOfFive);
+        Game.RecycleChooseBlockItem(host.Piece(1));
+        Game.RecycleChooseBlockItem(host.Piece(2));
+        for (int r = 0; r < 8; r++) Fill(Row(r));
+        foreach (string cell in new[] { "5,7", "6,7", "7,5", "7,6", "7,7" }) Cell(cell[0] - '0', cell[2] - '0').Init();
+
+        Game.jbBottomModel.canRotateNum = 1;
+        Assert.False(Game.JudgeGameOver());
+    }
 }

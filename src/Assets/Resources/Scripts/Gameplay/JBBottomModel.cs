@@ -236,6 +236,7 @@ public class JBBottomModel : MonoBehaviour
     {
         yield return new WaitForSeconds(0.2f); //0.2秒后增加旋转次数
         canRotateNum++;
+        rotateProgressValue = 0;
         SoundMgr.Instance.PlayEffect(GameAudioClipName.AddRotateNum);
         JewelBlockMgr.Instance.jewelBlock.JudgeGameOver();
         addRotateNumAction.Play();

@@ -171,7 +171,7 @@ public class JBTopModel : MonoBehaviour
     public void UpdateGemstoneImgUI()
     {
         int num1 = JewelBlockMgr.Instance.rewardGemstoneImgNum;
-        int num2 = level > num1 ? (level - num1) : level;
+        int num2 = (level - 1) % num1 + 1;
         string levelStr = num2 + "";
         if (levelStr.Length == 1)
         {

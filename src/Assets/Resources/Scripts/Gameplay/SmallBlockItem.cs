@@ -147,7 +147,7 @@ public class SmallBlockItem : MonoBehaviour
                     rewardObj.SetActive(true);
                     int num = JewelBlockMgr.Instance.jewelBlock.jbTopModel.level;
                     int num1 = JewelBlockMgr.Instance.rewardGemstoneImgNum;
-                    int level = num > num1 ? (num - num1) : num;
+                    int level = (num - 1) % num1 + 1;
                     string levelStr = level + "";
                     if (levelStr.Length == 1) { levelStr = "0" + levelStr; }
                     rewardObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/RewardGemstone", levelStr);

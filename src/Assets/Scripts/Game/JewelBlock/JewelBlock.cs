@@ -68,7 +68,7 @@ public class JewelBlock : MonoBehaviour
     //消除背景格子数据
     private List<BgBlockItem> removeBgBlockItemList = new List<BgBlockItem>();
     //消除背景格子动作
-    private IEnumerator PlayRemoveBgBlockItemAction(float time)
+    private IEnumerator PlayRemoveBgBlockItemAction(float time, List<BgBlockItem> removeBgBlockItemList)
     {
         //设置消除动画效果-1
         for (int i = 0; i < removeBgBlockItemList.Count; i++)
@@ -603,7 +603,8 @@ public class JewelBlock : MonoBehaviour
         }
 
         //设置消除动作-4
-        StartCoroutine(PlayRemoveBgBlockItemAction(getRewardTime));
+        StartCoroutine(PlayRemoveBgBlockItemAction(getRewardTime, removeBgBlockItemList));
+        removeBgBlockItemList = new List<BgBlockItem>();
         //步数加成-5
         jbTopModel.AddSetpNum(1);
     }
@@ -699,13 +700,10 @@ public class JewelBlock : MonoBehaviour
             {
                 for (int k = 0; k < bgBlockItemList[j].Count; k++)
                 {
-                    if (bgBlockItemList[j][k].bgBlockType == BgBlockType.Null)
+                    JudgeOver(j, k, chooseBlockItemList[i], ref canPlace, ref typeList, ref itemList); //判断是否结束
+                    if (canPlace)
                     {
-                        JudgeOver(j, k, chooseBlockItemList[i], ref canPlace, ref typeList, ref itemList); //判断是否结束
-                        if (canPlace)
-                        {
-                            break;
-                        }
+                        break;
                     }
                 }
                 if (canPlace)

@@ -192,7 +192,7 @@ public class BgBlockItem : MonoBehaviour
 
                 int imgNum = JewelBlockMgr.Instance.rewardGemstoneImgNum;
 
-                int spriteSuffixNum = level > imgNum ? level - imgNum : level;
+                int spriteSuffixNum = (level - 1) % imgNum + 1;
 
 
                 string spriteSuffixNumStr = spriteSuffixNum.ToString();
@@ -397,6 +397,7 @@ public class BgBlockItem : MonoBehaviour
     public void SetTntMaxCountDown(int max)
     {
         tntMaxCountDown = max;
+        isTnt = false;
         UpdateUI();
     }
 }

@@ -44,7 +44,7 @@ public class RewardItem : MonoBehaviour
         switch (type)
         {
             case RewardItemType.Gemstone:
-                string levelStr = JewelBlockMgr.Instance.jewelBlock.jbTopModel.level.ToString();
+                string levelStr = ((JewelBlockMgr.Instance.jewelBlock.jbTopModel.level - 1) % JewelBlockMgr.Instance.rewardGemstoneImgNum + 1).ToString();
                 if (levelStr.Length == 1)
                 {
                     levelStr = "0" + levelStr;
