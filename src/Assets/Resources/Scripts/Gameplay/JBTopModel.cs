@@ -170,9 +170,9 @@ public class JBTopModel : MonoBehaviour
     /// </summary>
     public void UpdateGemstoneImgUI()
     {
-        int num1 = JewelBlockMgr.Instance.rewardGemstoneImgNum;
-        int num2 = (level - 1) % num1 + 1;
-        string levelStr = num2 + "";
+        int imgNum = JewelBlockMgr.Instance.rewardGemstoneImgNum;
+        int spriteSuffixNum = (level - 1) % imgNum + 1;
+        string levelStr = spriteSuffixNum + "";
         if (levelStr.Length == 1)
         {
             levelStr = "0" + levelStr;
@@ -301,7 +301,7 @@ public class JBTopModel : MonoBehaviour
     /// <summary>
     /// 增加步数数据
     /// </summary>
-    public void AddSetpNum(int addNum = 1)
+    public void AddStepNum(int addNum = 1)
     {
         stepsNum += addNum;
         steps.text = "步数：" + stepsNum.ToString();

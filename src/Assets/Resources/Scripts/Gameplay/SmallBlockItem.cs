@@ -145,10 +145,10 @@ public class SmallBlockItem : MonoBehaviour
                 {
                     bgImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", "-1");
                     rewardObj.SetActive(true);
-                    int num = JewelBlockMgr.Instance.jewelBlock.jbTopModel.level;
-                    int num1 = JewelBlockMgr.Instance.rewardGemstoneImgNum;
-                    int level = (num - 1) % num1 + 1;
-                    string levelStr = level + "";
+                    int level = JewelBlockMgr.Instance.jewelBlock.jbTopModel.level;
+                    int imgNum = JewelBlockMgr.Instance.rewardGemstoneImgNum;
+                    int spriteSuffixNum = (level - 1) % imgNum + 1;
+                    string levelStr = spriteSuffixNum + "";
                     if (levelStr.Length == 1) { levelStr = "0" + levelStr; }
                     rewardObjImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/RewardGemstone", levelStr);
                     break;

@@ -467,10 +467,10 @@ public class JewelBlock : MonoBehaviour
         }
 
         //获取格子
-        float wendu = pos.x - judgePlaceMinX;
-        float shudu = pos.y - judgePlaceMinY;
-        int posX = bgBlockItemMaxNumSqrt - 1 - ((int)(shudu / (bgBlockItemsParentWidth / bgBlockItemMaxNumSqrt)));
-        int posY = (int)(wendu / (bgBlockItemsParentWidth / bgBlockItemMaxNumSqrt));
+        float offsetX = pos.x - judgePlaceMinX;
+        float offsetY = pos.y - judgePlaceMinY;
+        int posX = bgBlockItemMaxNumSqrt - 1 - ((int)(offsetY / (bgBlockItemsParentWidth / bgBlockItemMaxNumSqrt)));
+        int posY = (int)(offsetX / (bgBlockItemsParentWidth / bgBlockItemMaxNumSqrt));
 
         //初始化格子-目标格子
         int limitX = (posX - item.smallBlockItemList.Count / 2) > 0 ? posX - item.smallBlockItemList.Count / 2 : 0;
@@ -606,7 +606,7 @@ public class JewelBlock : MonoBehaviour
         StartCoroutine(PlayRemoveBgBlockItemAction(getRewardTime, removeBgBlockItemList));
         removeBgBlockItemList = new List<BgBlockItem>();
         //步数加成-5
-        jbTopModel.AddSetpNum(1);
+        jbTopModel.AddStepNum(1);
     }
 
     //清除预放置的筹码

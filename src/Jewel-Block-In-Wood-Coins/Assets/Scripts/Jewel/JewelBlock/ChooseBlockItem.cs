@@ -82,18 +82,18 @@ public class ChooseBlockItem : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
     public void CreateRewardObj(SmallBlockType type)
     {
-        List<SmallBlockItem> list1 = new List<SmallBlockItem>();
+        List<SmallBlockItem> ordinaryItemList = new List<SmallBlockItem>();
         for (int i = 0; i < smallBlockItemList.Count; i++)
         {
             for (int j = 0; j < smallBlockItemList[i].Count; j++)
             {
                 if (smallBlockItemList[i][j].smallBlockType == SmallBlockType.Ordinary)
                 {
-                    list1.Add(smallBlockItemList[i][j]);
+                    ordinaryItemList.Add(smallBlockItemList[i][j]);
                 }
             }
         }
-        list1[Random.Range(0, list1.Count)].Init(type, colorIndex);
+        ordinaryItemList[Random.Range(0, ordinaryItemList.Count)].Init(type, colorIndex);
     }
 
     void BtnOnClickEvent()
@@ -386,7 +386,7 @@ public class ChooseBlockItem : MonoBehaviour, IPointerDownHandler, IPointerUpHan
     }
 
     public int rotateIndex = 0;
-    private const int rotateMaXIndex = 3;
+    private const int rotateMaxIndex = 3;
 
     void InitRotate()
     {
@@ -396,7 +396,7 @@ public class ChooseBlockItem : MonoBehaviour, IPointerDownHandler, IPointerUpHan
 
     int UpdateRotateIndex()
     {
-        rotateIndex = rotateIndex + 1 > rotateMaXIndex ? 0 : rotateIndex + 1;
+        rotateIndex = rotateIndex + 1 > rotateMaxIndex ? 0 : rotateIndex + 1;
         UpdateRotateSmallBlockItemList();
         return -rotateIndex * 90;
     }

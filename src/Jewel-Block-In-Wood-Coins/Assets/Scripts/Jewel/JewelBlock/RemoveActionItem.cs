@@ -46,10 +46,10 @@ public class RemoveActionItem : MonoBehaviour
     {
         Vector3 pos = obj.transform.localPosition;
         obj.transform.localPosition = new Vector3(pos.x + direction * Random.Range(0, 125), pos.y + Random.Range(-100, 20), 0);
-        Tween tween1= obj.transform.DOLocalMoveY(-moveDistance, actionTime).SetEase(Ease.OutQuad);
-        Tween tween2 = obj.transform.DOLocalRotate(new Vector3(0f, 0f, -360f), actionTime, RotateMode.FastBeyond360).SetEase(Ease.Linear);
-        Tween tween3 = obj.transform.GetComponent<Image>().DOFade(0, actionTime).SetEase(Ease.OutCubic);
-        tween1.OnComplete(() => {
+        Tween moveTween = obj.transform.DOLocalMoveY(-moveDistance, actionTime).SetEase(Ease.OutQuad);
+        obj.transform.DOLocalRotate(new Vector3(0f, 0f, -360f), actionTime, RotateMode.FastBeyond360).SetEase(Ease.Linear);
+        obj.transform.GetComponent<Image>().DOFade(0, actionTime).SetEase(Ease.OutCubic);
+        moveTween.OnComplete(() => {
             LanroViaObjectPool.RecycleObj(obj);
         });
     }
