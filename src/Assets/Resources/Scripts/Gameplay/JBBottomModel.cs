@@ -149,8 +149,7 @@ public class JBBottomModel : MonoBehaviour
     private void UpdateRotateProgressUI(int value)
     {
         rotateProgressValue = value;
-        float value1 = ((float)rotateProgressValue / targetRotateProgressValue);
-        StartCoroutine(StartUpdateRotateProgressUI(value1));
+        StartCoroutine(StartUpdateRotateProgressUI((float)rotateProgressValue / targetRotateProgressValue));
     }
 
     /// <summary>

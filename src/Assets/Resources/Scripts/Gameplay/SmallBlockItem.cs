@@ -137,8 +137,7 @@ public class SmallBlockItem : MonoBehaviour
                     bgImg.sprite = LanroViaAtlas.LoadAtlasSprite("Atlas/Gemstone", "e" + colorIndex + "");
                     rewardObj.SetActive(true);
                     Texture2D texture = (Texture2D)LanroViaResources.LoadResource("Texture/Gift");
-                    Sprite sprte = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-                    rewardObjImg.sprite = sprte;
+                    rewardObjImg.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                     break;
                 }
             case SmallBlockType.Gemstone:

@@ -179,8 +179,7 @@ public class BgBlockItem : MonoBehaviour
 
                 rewardObj.SetActive(true);
                 Texture2D texture = (Texture2D)LanroViaResources.LoadResource("Texture/Gift");
-                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
-                rewardObjImg.sprite = sprite;
+                rewardObjImg.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 break;
             case BgBlockType.Gemstone:
                 // 宝石方块
